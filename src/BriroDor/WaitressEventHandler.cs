@@ -1,0 +1,9 @@
+using NamedPipe;
+
+namespace BriroDor
+{
+    /// <summary>
+    /// Called with an Order from the named-pipe layer.
+    /// </summary>
+    public delegate void WaitressEventHandler(Order order);
+}

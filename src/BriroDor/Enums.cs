@@ -23,3 +23,22 @@ namespace BriroDor
         Both = 3
     }
 }
+
+namespace BriroDor
+{
+    internal static class Enums
+    {
+        /// <summary>
+        /// Return codes of the ESE service's update commands.
+        /// </summary>
+        public enum ESEReturnCodes
+        {
+            Success = 0,
+            UpdateCheckFail = 50,
+            UpdateInstallFail = 51,
+            UpToDate = 100,
+            UpdateAlreadyStarted = 101,
+            Unlicensed = (int)Components.ESE.ESE_G_LICENSEINVALID
+        }
+    }
+}

@@ -18,7 +18,6 @@ namespace BriroDor
 		public bool yesOrNo;
 	}
 
-    public delegate void WaitressEventHandler(Order it);
 	/// <summary>
 	/// Shows at most one yes/no prompt, one message and one progress window at a time. Each public
 	/// method re-runs itself on the thread that owns the current form.

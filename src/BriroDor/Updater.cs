@@ -3,7 +3,6 @@ using System.Threading;
 using System.Windows.Forms;
 
 using BriroDor;
-using BriroDor.Properties;
 
 namespace BriroDor
 {

@@ -5,8 +5,6 @@ using System.Windows.Forms;
 using System.Net;
 using System.Runtime.InteropServices;
 
-using BriroDor.Properties;
-using BriroDor.dotNetManagedWrapperForWinAPI;
 
 namespace BriroDor
 {

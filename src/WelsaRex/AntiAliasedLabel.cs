@@ -27,7 +27,7 @@ namespace WelsaRex
         private int iOverrideWidth = -1;
         private int iOverrideHeight = -1;
 
-        private string text;
+        private string text = "";
 
         private EventHandler underlineOnHoverHandler;
 

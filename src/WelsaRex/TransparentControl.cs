@@ -156,6 +156,18 @@ namespace WelsaRex
 		protected override void OnPaintBackground(PaintEventArgs e)
 		{
 		}
+		/// <summary>
+		/// Mono destroys the old handle at once but makes the new one only when the message loop
+		/// gets to it, and moving or sizing the control in between fails; there a repaint stands in
+		/// for the new handle.
+		/// </summary>
+		protected new void RecreateHandle()
+		{
+			if (Type.GetType("Mono.Runtime") != null)
+				Invalidate();
+			else
+				base.RecreateHandle();
+		}
 		public void Redraw()
 		{
 			this.RecreateHandle(); //don't know if there's a less hackish way to do this, but this works at least.

@@ -70,6 +70,7 @@ namespace BriroDor.Panels
 
             if (ESP.IsComponentAvailable(ESP.Component.EndpointSecurityEngine))
             {
+                _stEseStatus = ESP.GetHealth(ESP.Component.EndpointSecurityEngine);
             }
 
             // Must run before the layout below, because it creates tcOverallStatus and

@@ -50,7 +50,7 @@ namespace BriroDor.Panels
         
         private WelsaRex.AntiAliasedLabel aalProgress;
         private WelsaRex.TransparentControl tcProgress;
-        private ProgressIndicator piUfStatusInProgress;
+        private ProgressIndicator.ProgressIndicator piUfStatusInProgress;
 
         private WelsaRex.AntiAliasedLabel aalUsernameLabel;
         private WelsaRex.AntiAliasedLabel aalPasswordLabel;

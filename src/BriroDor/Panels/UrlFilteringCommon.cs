@@ -2,7 +2,6 @@
 
 using System;
 using System.Drawing;
-using BriroDor.UI;
 using WelsaRex;
 using System.Windows.Forms;
 

@@ -83,14 +83,19 @@ namespace BriroDor.Tests
             return new NamedPipeServerStream(sPipeName, PipeDirection.InOut, NamedPipeServerStream.MaxAllowedServerInstances, PipeTransmissionMode.Byte);
         }
 
+        /// <summary>
+        /// The next server is made before the last one goes, so that the pipe is never missing.
+        /// </summary>
         private void serve(NamedPipeServerStream server)
         {
             while (true)
             {
                 server.WaitForConnection();
+                NamedPipeServerStream next = newServer();
                 if (bStopping)
                 {
                     server.Dispose();
+                    next.Dispose();
                     return;
                 }
                 try
@@ -108,7 +113,7 @@ namespace BriroDor.Tests
                 {
                 }
                 server.Dispose();
-                server = newServer();
+                server = next;
             }
         }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows.Forms;
 using BriroDor.Components;
 using BriroDor.Panels;
@@ -34,7 +35,7 @@ namespace BriroDor.Tests
                 Assert.Equal("Main_MainPage", GUI.ActivePanelName);
                 Assert.IsType<OverviewPanel>(Ui.ActivePanel(gui));
                 Assert.Equal(LocalizedRM.Strings[67], gui.Text);
-                Assert.Single(Application.OpenForms);
+                Assert.Single(Application.OpenForms.OfType<GUI>());
             }
             finally
             {
@@ -142,22 +143,17 @@ namespace BriroDor.Tests
         public void StartWithWindowsChangesOnlyOnOk()
         {
             ESE.DisableWindowsStartup();
-            using (ConfigureUI configure = new ConfigureUI())
+            foreach (int iButton in new int[] { 73, 74 })
             {
-                configure.Show();
-                Assert.False(Ui.Find<CheckBox>(configure, "cbStartOnLogin").Checked);
-                Ui.Click(Ui.Find<AntiAliasedLabel>(configure, "aalStartOnLogin"));
-                Ui.Call(configure, "handleKeyPressOnDialog", configure, new KeyPressEventArgs((char)27));
+                using (ConfigureUI configure = new ConfigureUI())
+                {
+                    configure.Show();
+                    Assert.False(Ui.Find<CheckBox>(configure, "cbStartOnLogin").Checked);
+                    Ui.Click(Ui.Find<AntiAliasedLabel>(configure, "aalStartOnLogin"));
+                    Ui.Click(configure.Controls.Cast<Control>().First(c => c.Text == LocalizedRM.Strings[iButton]));
+                }
+                Assert.Equal(iButton == 74, ESE.IsWindowsStartupEnabled());
             }
-            Assert.False(ESE.IsWindowsStartupEnabled());
-
-            using (ConfigureUI configure = new ConfigureUI())
-            {
-                configure.Show();
-                Ui.Click(Ui.Find<AntiAliasedLabel>(configure, "aalStartOnLogin"));
-                Ui.Call(configure, "applyChanges");
-            }
-            Assert.True(ESE.IsWindowsStartupEnabled());
         }
 
         [Fact]

@@ -21,19 +21,12 @@ namespace System.ServiceProcess
     public class ServiceController
     {
         private static readonly string[] KNOWN_SERVICES = { "EseService", "UFAgentMon" };
+        private static readonly string PID_FOLDER = Path.Combine(Path.GetTempPath(), "standin-services");
         private readonly string sServiceName;
 
         public ServiceController(string name)
         {
             sServiceName = name;
-        }
-
-        /// <summary>
-        /// The folder of the pid files; STANDIN_SERVICES_DIR names another one.
-        /// </summary>
-        public static string PidFolder
-        {
-            get { return Environment.GetEnvironmentVariable("STANDIN_SERVICES_DIR") ?? Path.Combine(Path.GetTempPath(), "standin-services"); }
         }
 
         /// <summary>
@@ -66,7 +59,7 @@ namespace System.ServiceProcess
                 throw new InvalidOperationException(string.Format("Cannot stop {0} service on computer '.'.", sServiceName));
             p.Kill();
             p.WaitForExit();
-            File.Delete(Path.Combine(PidFolder, sServiceName + ".pid"));
+            File.Delete(Path.Combine(PID_FOLDER, sServiceName + ".pid"));
         }
 
         public void WaitForStatus(ServiceControllerStatus desiredStatus)
@@ -89,7 +82,7 @@ namespace System.ServiceProcess
         {
             try
             {
-                Process p = Process.GetProcessById(int.Parse(File.ReadAllText(Path.Combine(PidFolder, sServiceName + ".pid"))));
+                Process p = Process.GetProcessById(int.Parse(File.ReadAllText(Path.Combine(PID_FOLDER, sServiceName + ".pid"))));
                 return p.HasExited ? null : p;
             }
             catch (Exception)

@@ -47,7 +47,7 @@ namespace StandInService
                     dSettings[kv[0]] = kv[1];
             }
 
-            string sPidFolder = Environment.GetEnvironmentVariable("STANDIN_SERVICES_DIR") ?? Path.Combine(Path.GetTempPath(), "standin-services");
+            string sPidFolder = Path.Combine(Path.GetTempPath(), "standin-services");
             Directory.CreateDirectory(sPidFolder);
             NamedPipeServerStream server = newServer(sPipeName);
             File.WriteAllText(Path.Combine(sPidFolder, args[0] + ".pid"), System.Diagnostics.Process.GetCurrentProcess().Id.ToString());

@@ -70,8 +70,9 @@ namespace BriroDor.Tests
             sPipeName = sName == "EseService" ? "WA_ESE_NamedPipe" : "WA_UFA_NamedPipe";
             encoding = sName == "EseService" ? (Encoding)new UTF8Encoding(false) : new UnicodeEncoding(false, false);
             NamedPipeServerStream server = newServer();
-            sPidFile = Path.Combine(ServiceController.PidFolder, sName + ".pid");
-            Directory.CreateDirectory(ServiceController.PidFolder);
+            string sPidFolder = Path.Combine(Path.GetTempPath(), "standin-services");
+            sPidFile = Path.Combine(sPidFolder, sName + ".pid");
+            Directory.CreateDirectory(sPidFolder);
             File.WriteAllText(sPidFile, Process.GetCurrentProcess().Id.ToString());
             thread = new Thread(() => serve(server));
             thread.IsBackground = true;

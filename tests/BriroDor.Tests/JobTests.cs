@@ -62,8 +62,6 @@ namespace BriroDor.Tests
         {
             using (GUI gui = Ui.OpenGui())
             {
-                Expander[] expanders = new Expander[3];
-                gui.Controls.Find("Home", true);
                 foreach (string sName in new string[] { "Uf", "Ese", "Main_MainPage" })
                 {
                     Control header = gui.Controls.Find(sName, true)[0];

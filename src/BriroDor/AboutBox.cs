@@ -96,6 +96,7 @@ namespace BriroDor
 
             Designer.CreatePanelText(out aalTM, MyResources.FONTNAME_PANELTEXT, 8, FontStyle.Bold, "aalTM", "TM", 0, 0);
             aalTM.Location = new System.Drawing.Point(aalCopyright.Location.X + aalCopyright.Width - 15, y + 1);
+            this.Controls.Add(aalTM);
             aalTM.BringToFront();
             this.Controls.Add(aalCopyright);
 

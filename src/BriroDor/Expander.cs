@@ -223,7 +223,15 @@ namespace BriroDor
                 totalHeight = totalHeight + header.Height;
             }
 
-            // Height shrinks to the header alone, while width is kept.
+            // Collapsed, height shrinks to the header alone; expanded, it reaches the lowest item.
+            // Width is kept.
+            if (this.Expanded)
+            {
+                foreach (Control ctrl in this.Controls)
+                {
+                    totalHeight = Math.Max(totalHeight, ctrl.Bottom);
+                }
+            }
             this.Size = new Size(this.Width, totalHeight);
         }
         #endregion

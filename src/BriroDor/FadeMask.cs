@@ -45,10 +45,10 @@ namespace BriroDor
             // coordinates, as Manual positioning needs.
             this.Location = parent.PointToScreen(System.Drawing.Point.Empty);
 
-            // These handlers are never removed, so the parent keeps a reference to this mask for
-            // as long as the parent lives.
+            // These handlers are removed when the mask closes, so the parent does not keep it.
             parent.Move += new EventHandler(AdjustPosition);
             parent.SizeChanged += new EventHandler(AdjustPosition);
+            this.FormClosed += delegate { parent.Move -= AdjustPosition; parent.SizeChanged -= AdjustPosition; };
         }
         private void AdjustPosition(object sender, EventArgs e)
         {

@@ -168,13 +168,13 @@ namespace BriroDor
                 FadeMask fmSender = (FadeMask)sender;
                 if (fea.bFadedIn)
                 {
-                    new AboutBox().ShowDialog();
+                    using (AboutBox about = new AboutBox()) about.ShowDialog();
                     fmSender.Close();
                 }
             }
             else
             {
-                new AboutBox().ShowDialog();   
+                using (AboutBox about = new AboutBox()) about.ShowDialog();
             }
         }
 
@@ -185,13 +185,13 @@ namespace BriroDor
                 FadeMask fmSender = (FadeMask)sender;
                 if (fea.bFadedIn)
                 {
-                    new ConfigureUI().ShowDialog();
+                    using (ConfigureUI configure = new ConfigureUI()) configure.ShowDialog();
                     fmSender.Close();
                 }
             }
             else
             {
-                new ConfigureUI().ShowDialog();   
+                using (ConfigureUI configure = new ConfigureUI()) configure.ShowDialog();
             }
         }
         
@@ -560,7 +560,9 @@ namespace BriroDor
  
 
             // Only prefixes "Main" and "Uf" change the title. Every other panel, including the
-            // error page, keeps whatever title was set before.
+            // error page, keeps whatever title was set before. The panel taken away is disposed.
+            while (panel_ActiveComponent.Controls.Count > 0)
+                panel_ActiveComponent.Controls[0].Dispose();
             panel_ActiveComponent.Controls.Clear();
 
             if(sActivePanel.StartsWith("Main"))
@@ -580,9 +582,10 @@ namespace BriroDor
             panel_ActiveComponent.Controls.Add(oscNewPanel);
             
             // Recorded only after the new panel has been added. An exception earlier in the swap
-            // therefore leaves the previous name in place.
+            // therefore leaves the previous name in place. The error page in place of the panel
+            // does not count as shown, so asking for the same panel again tries it anew.
             ActivePanelName = sActivePanel;
-            isPanelShown = true;
+            isPanelShown = !(oscNewPanel is ServiceNotResponding);
 
             }
             finally

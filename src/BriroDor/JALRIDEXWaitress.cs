@@ -137,8 +137,8 @@ namespace BriroDor
 				yesOrNoPrompt.ClientSize = new System.Drawing.Size(yesOrNoPrompt.Width, YButton.Location.Y + YButton.Height + MyResources.MARGIN_SPACING_01 * 2);
 				yesOrNoPrompt.BringToFront();
 				// Shown outside the lock, so CancelOrder can take the lock while this dialog
-				// blocks.
-				yesOrNoPrompt.ShowDialog();
+				// blocks. A closed dialog is not disposed by Close, so it is disposed here.
+				using (Form prompt = yesOrNoPrompt) prompt.ShowDialog();
 			}
 		}
 		/// <summary>
@@ -203,7 +203,7 @@ namespace BriroDor
 				mySaySomethingPrompt.Controls.Add(OtherButton);
 				mySaySomethingPrompt.ClientSize = new System.Drawing.Size(mySaySomethingPrompt.Width, OtherButton.Location.Y + OtherButton.Height + MyResources.MARGIN_SPACING_01 * 2);
 				mySaySomethingPrompt.BringToFront();
-				mySaySomethingPrompt.ShowDialog(); //DIALOG WON'T HAVE TO RETURN ANYMORE
+				using (Form prompt = mySaySomethingPrompt) prompt.ShowDialog(); //DIALOG WON'T HAVE TO RETURN ANYMORE
 			}
 		}
 		/// <summary>
@@ -235,7 +235,7 @@ namespace BriroDor
 					// The circle starts spinning before ShowDialog blocks this thread.
 					lcInProgress.Active = true;
 					notifyPleaseWaitForm.BringToFront();
-					notifyPleaseWaitForm.ShowDialog();
+					using (Form progress = notifyPleaseWaitForm) progress.ShowDialog();
 				}
 			}
 			catch (Exception ex)
@@ -336,7 +336,6 @@ namespace BriroDor
 			db.Height = Height;
 			db.Text = caption;
 			db.Icon = Configuration.ICON_TRAYICON_JALRIDEX;
-			db.StartPosition = FormStartPosition.CenterParent;
 			db.KeyPress += new KeyPressEventHandler(handleKeyPressOnDialog);
 			db.TopMost = true;
 			// Paint on original design on the dialog box

@@ -34,6 +34,13 @@ namespace BriroDor {
         }
 
         /// <summary>
+        /// An explicit static constructor makes the field initializers run at the first call,
+        /// InitializeResources included, not at some later field access.
+        /// </summary>
+        static MyResources() {
+        }
+
+        /// <summary>
         /// Static bitmaps are created once when the class is first touched and shared by every
         /// panel, so they must not be disposed by a caller; a missing resource here fails the whole
         /// type initializer, and every later access to MyResources throws

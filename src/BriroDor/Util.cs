@@ -211,7 +211,8 @@ namespace BriroDor
         /// Given a Control, and a timeout, wait until a handle is created on the Control
         /// or until the timeout expires.
         /// 
-        /// Returns whether or not the Control has a handle created.
+        /// Returns whether or not the Control has a handle created; a disposed Control never
+        /// gets one, so the wait ends there.
         /// </summary>
         public static bool WaitForHandle(Control control, int timeoutInMilliseconds)
         {
@@ -219,6 +220,7 @@ namespace BriroDor
             bool created = false;
             while ( ! control.IsHandleCreated )
             {
+                if ( control.IsDisposed ) return created;
                 // A negative timeout waits without limit. The handle is polled every 300 ms, so
                 // the wait can overrun the timeout by up to 300 ms; for example a 1000 ms timeout
                 // returns after 1200 ms.

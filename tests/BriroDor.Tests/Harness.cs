@@ -190,6 +190,15 @@ namespace BriroDor.Tests
             typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { EventArgs.Empty });
         }
 
+        /// <summary>
+        /// How many handlers listen to the updater's progress.
+        /// </summary>
+        public static int UpdateHandlers()
+        {
+            Delegate handlers = (Delegate)typeof(Updater).GetField("UpdateProgress", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Updater.Instance);
+            return handlers == null ? 0 : handlers.GetInvocationList().Length;
+        }
+
         public static object Call(object target, string sMethod, params object[] args)
         {
             return target.GetType().GetMethod(sMethod, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, args);

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using BriroDor.Components;
 using BriroDor.Panels;
@@ -62,6 +63,8 @@ namespace BriroDor.Tests
         {
             using (GUI gui = Ui.OpenGui())
             {
+                Control home = Ui.ActivePanel(gui);
+                int iHandlers = Ui.UpdateHandlers();
                 foreach (string sName in new string[] { "Uf", "Ese", "Main_MainPage" })
                 {
                     Control header = gui.Controls.Find(sName, true)[0];
@@ -70,6 +73,8 @@ namespace BriroDor.Tests
                     Assert.True(((Expander)header.Parent).Expanded);
                 }
                 Assert.IsType<OverviewPanel>(Ui.ActivePanel(gui));
+                Assert.True(home.IsDisposed);
+                Assert.Equal(iHandlers, Ui.UpdateHandlers());
                 Assert.False(((Expander)gui.Controls.Find("Uf", true)[0].Parent).Expanded);
 
                 Ui.Click(gui.Controls.Find("Uf", true)[0].Controls[0]);
@@ -99,6 +104,13 @@ namespace BriroDor.Tests
                 Ui.PumpUntil(() => tcActivate.Enabled);
                 Assert.Equal(LocalizedRM.Strings[25], Ui.Find<AntiAliasedLabel>(panel, "aalProgress").Text);
                 Assert.Equal("", Ui.Find<TextBox>(panel, "tbInputPassword").Text);
+
+                Services.Halt("UFAgentMon");
+                Ui.Find<TextBox>(panel, "tbInputPassword").Text = "secret";
+                Ui.Click(tcActivate);
+                Ui.PumpUntil(() => Ui.ActivePanel(gui) is ServiceNotResponding);
+                Thread.Sleep(1000);
+                Assert.DoesNotContain(Application.OpenForms.Cast<Form>(), f => f.Controls.Find("lcInProgress", false).Length > 0);
             }
         }
 
@@ -162,6 +174,10 @@ namespace BriroDor.Tests
             {
                 Assert.Equal("Main_MainPage", GUI.ActivePanelName);
                 Assert.IsType<ServiceNotResponding>(Ui.ActivePanel(gui));
+
+                Services.Run("UFAgentMon");
+                Ui.Click(gui.Controls.Find("Main_MainPage", true)[0].Controls[0]);
+                Assert.IsType<OverviewPanel>(Ui.ActivePanel(gui));
             }
         }
     }

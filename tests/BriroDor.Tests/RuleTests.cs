@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Drawing;
 using System.Reflection;
+using System.Threading;
 using System.Windows.Forms;
 using BriroDor.Components;
 using BriroDor.Panels;
@@ -168,6 +170,7 @@ namespace BriroDor.Tests
             Bitmap bitmap = new Bitmap(100, 30);
             ExpanderHelper.CreateExpander(exA, "A", "a", Color.White, bitmap, bitmap, null, 0, 0, null);
             ExpanderHelper.CreateExpander(exB, "B", "b", Color.White, bitmap, bitmap, null, 0, 0, null);
+            ExpanderHelper.AddMenuItem(exB, "Item", "b1");
             accordion.Add(exA);
             accordion.Add(exB);
             Assert.Equal(30, exB.Top);
@@ -177,12 +180,29 @@ namespace BriroDor.Tests
             accordion.ToggleExpander("b");
             Assert.True(exB.Expanded);
             Assert.False(exA.Expanded);
+            Assert.Equal(exB.Controls["b1"].Bottom, exB.Height);
 
             bool bHeaderClicked = false;
             exB.HeaderClicked += (sender, ea) => { bHeaderClicked = true; };
             Ui.Click(exB.Header.Controls[0]);
             Assert.True(exB.Expanded);
             Assert.True(bHeaderClicked);
+        }
+
+        [Fact]
+        public void HomeHealthCheckEndsWithItsPanel()
+        {
+            Services.Run("EseService");
+            using (new FakeService("UFAgentMon", m => { Thread.Sleep(200); return m.StartsWith("IsLicensed") ? "0" : "2{|}x"; }))
+            {
+                int iThreads = Process.GetCurrentProcess().Threads.Count;
+                for (int i = 0; i < 4; i++)
+                {
+                    new OverviewPanel().Dispose();
+                }
+                Thread.Sleep(1500);
+                Assert.InRange(Process.GetCurrentProcess().Threads.Count, 0, iThreads + 2);
+            }
         }
 
         [Fact]

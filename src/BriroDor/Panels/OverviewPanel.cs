@@ -120,8 +120,10 @@ namespace BriroDor.Panels
             tcCheckForUpdates.PreventFlickering = true;
             tcCheckForUpdates.Cursor = System.Windows.Forms.Cursors.Hand;
 
-            // The handler is attached every time CreatePanel runs and is never detached here.
+            // The handler is attached every time CreatePanel runs and detached when the panel is
+            // disposed.
             Updater.Instance.UpdateProgressEvent += new Updater.UpdateProgressHandler(onUpdateProgressEvent);
+            this.Disposed += delegate { Updater.Instance.UpdateProgressEvent -= onUpdateProgressEvent; };
             tcCheckForUpdates.Click += delegate(object sender, System.EventArgs e)
             {
                 Updater.Instance.CheckForUpdates();
@@ -267,9 +269,7 @@ namespace BriroDor.Panels
             //otherwise show it as healthy
             else
             {
-                // This branch displays the healthy image, text and color while storing Unknown as
-                // the overall status; only the displayed values decide what the user sees.
-                _stOverallStatus = ESP.Status.Unknown;
+                _stOverallStatus = ESP.Status.Healthy;
                 imgOverall = MyResources.IMG_LARGE_CHECK;
                 sOverallStatus = LocalizedRM.Strings[11];
 
@@ -414,9 +414,10 @@ namespace BriroDor.Panels
             }
 
             // Invoke needs a window handle, so the thread waits in 100 ms steps until the status
-            // label's handle exists. If the handle is never created, this thread never ends.
+            // label's handle exists. It gives up once the label is disposed with its panel.
             while (aalUfStatus.IsHandleCreated == false)
             {
+                if (aalUfStatus.IsDisposed) return;
                 Thread.Sleep(100);
             }
 
@@ -434,6 +435,8 @@ namespace BriroDor.Panels
                 aalUfStatus.Invoke(d);
                 return;
             }
+            // A panel disposed while this call waited for its turn has nothing left to update.
+            if (aalUfStatus.IsDisposed) return;
 
             //let's hide the progress circle
             Hide_UfProgressCircle();

@@ -44,6 +44,7 @@ namespace BriroDor.Panels
         private TransparentControl tcLicenseFade;
 
         private Waitress wProgress;
+        private IAsyncResult arProgress = null;
         #endregion
 
         protected override void CreatePanel()
@@ -146,11 +147,16 @@ namespace BriroDor.Panels
                 tcLicenseFade.Visible = false;
             }
         }
+        /// <summary>
+        /// A quick answer can come before the wait indicator is up, so it is closed until the call
+        /// that shows it returns.
+        /// </summary>
         private void Hide_ProgressCircle()
         {
-            if (wProgress != null)
+            while (arProgress != null && !arProgress.AsyncWaitHandle.WaitOne(100))
             {
-                wProgress.CloseProgress();
+                if (wProgress != null)
+                    wProgress.CloseProgress();
             }
         }
         private void thread_ActivateLicense()
@@ -166,16 +172,18 @@ namespace BriroDor.Panels
             }
             catch(HostNotRunningException)
             {
-                // If the service is not running, the panel is switched and handleNewLicenseState
-                // never runs for this attempt.
+                // If the service is not running, the wait indicator is closed and the error page
+                // takes the place of this panel; handleNewLicenseState never runs for this attempt.
+                Hide_ProgressCircle();
                 ChangePanel("Err_ServiceNotResponding");
                 return;
             }
             // The result is marshalled through the button's Invoke, so its handle must exist
-            // first.
-            Util.WaitForHandle(tcActivateLicense, -1);
-
-            handleNewLicenseState(iReturnCode, sResult, sFailedReason);
+            // first. A panel disposed meanwhile gets no result, but its wait indicator is closed.
+            if (Util.WaitForHandle(tcActivateLicense, -1))
+                handleNewLicenseState(iReturnCode, sResult, sFailedReason);
+            else
+                Hide_ProgressCircle();
         }
         private void handleNewLicenseState(long iReturnCode, string sResult, string sFailedReason)
         {
@@ -249,9 +257,10 @@ namespace BriroDor.Panels
 
             base.OnPaint(e);
 
-            // Painting can cover the text boxes, so they are raised again after each paint. They
-            // are still null before CreatePanel has built the fields.
-            if (tbInputLicense != null)
+            // Painting can cover the text boxes, so they are raised again after each paint, unless
+            // the fade covers are laid over them. They are still null before CreatePanel has built
+            // the fields.
+            if (tbInputLicense != null && (tcLicenseFade == null || !tcLicenseFade.Visible))
             {
                 tbInputLicense.BringToFront();
                 tbInputUsername.BringToFront();
@@ -526,7 +535,7 @@ LocalizedRM.Strings[45], iLeft, iTop);
                     DelegateSS sd = new DelegateSS(thread_ShowProgress);
                     // BeginInvoke on the delegate runs ShowProgress on a pool thread, so the
                     // caller on the UI thread returns at once.
-                    sd.BeginInvoke(sProgress, sCaption, null, null);
+                    arProgress = sd.BeginInvoke(sProgress, sCaption, null, null);
                 }
                 return;
             }

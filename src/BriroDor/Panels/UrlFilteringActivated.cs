@@ -73,6 +73,7 @@ namespace BriroDor.Panels
         private WelsaRex.AntiAliasedLabel aalRefreshFilterState;
 
         private Waitress wProgress;
+        private IAsyncResult arProgress = null;
 
         private WelsaRex.TransparentControl tcUsernameFade;
         private WelsaRex.TransparentControl tcPasswordFade;
@@ -142,10 +143,15 @@ namespace BriroDor.Panels
             Hide_ProgressCircle();
         }
 
+        /// <summary>
+        /// A quick answer can come before the wait dialog is up, so it is closed until the call
+        /// that shows it returns.
+        /// </summary>
         private void Hide_ProgressCircle()
         {
-            if (wProgress != null)
-                wProgress.CloseProgress();
+            while (arProgress != null && !arProgress.AsyncWaitHandle.WaitOne(100))
+                if (wProgress != null)
+                    wProgress.CloseProgress();
         }
 
         private void Hide_UfProgressCircle()
@@ -429,6 +435,8 @@ namespace BriroDor.Panels
 
                 this.Controls.Add(aalForgotPassword);
             }
+            else
+                aalForgotPassword.Visible = true;
             aalForgotPassword.BringToFront();
         }
 
@@ -601,7 +609,7 @@ namespace BriroDor.Panels
                         // BeginInvoke on a delegate runs thread_ShowProgress on a thread-pool
                         // thread. No EndInvoke is called, so the result and any exception from
                         // that call are not observed here.
-                        pss.BeginInvoke(sProgress, sCaption, null, null);
+                        arProgress = pss.BeginInvoke(sProgress, sCaption, null, null);
                     }
                 }
                 else
@@ -866,8 +874,8 @@ namespace BriroDor.Panels
             {
                 String filterOffReason;
                 bool enabled = AgentMonitor.Instance.IsFilterOn(out filterOffReason);
-                Util.WaitForHandle(aalFilterStateValue, -1);
-                updateFilterState(filterOffReason, enabled);
+                if (Util.WaitForHandle(aalFilterStateValue, -1))
+                    updateFilterState(filterOffReason, enabled);
             }
             catch (HostNotRunningException) { }
         }
@@ -1016,7 +1024,8 @@ namespace BriroDor.Panels
 
         /// <summary>
         /// Runs on a worker thread. A zero return code means success. On a host failure, it
-        /// switches to the error panel and skips handleLogOn, so the inputs stay locked.
+        /// closes the wait dialog, switches to the error panel and skips handleLogOn, so the
+        /// inputs stay locked.
         /// </summary>
         private void thread_LogOn()
         {
@@ -1033,14 +1042,17 @@ namespace BriroDor.Panels
             }
             catch (HostNotRunningException)
             {
+                Hide_ProgressCircle();
                 ChangePanel("Err_ServiceNotResponding");
                 return;
             }
 
-            // Waits for the button's handle before handleLogOn tries to Invoke through it.
-            Util.WaitForHandle(tcLogInButton, -1);
-
-            handleLogOn(lReturnCode, sResult, sFailedReason);
+            // Waits for the button's handle before handleLogOn tries to Invoke through it. A panel
+            // disposed meanwhile gets no result, but its wait dialog is closed.
+            if (Util.WaitForHandle(tcLogInButton, -1))
+                handleLogOn(lReturnCode, sResult, sFailedReason);
+            else
+                Hide_ProgressCircle();
         }
 
         /// <summary>
@@ -1124,10 +1136,10 @@ namespace BriroDor.Panels
                 ChangePanel("Err_ServiceNotResponding");
                 return;
             }
-            Util.WaitForHandle(aalFilterStateLabel, -1);
             // The agent's long code is cast to int. Only zero switches back to the signed-out
             // view; any other value just re-enables the button.
-            handleLogOff((int)lReturnCode);
+            if (Util.WaitForHandle(aalFilterStateLabel, -1))
+                handleLogOff((int)lReturnCode);
         }
 
         private void handleLogOff(int iReturnCode)

@@ -30,6 +30,7 @@ namespace WelsaRex
         private string text = "";
 
         private EventHandler underlineOnHoverHandler;
+        private EventHandler underlineOnLeaveHandler;
 
 
         public AntiAliasedLabel()
@@ -67,7 +68,7 @@ namespace WelsaRex
                 int width;
 
                 // Empty or null text gives a 0 by 0 control.
-                getDimensions(CreateGraphics(), out width, out height);
+                using (Graphics g = CreateGraphics()) getDimensions(g, out width, out height);
 
                 Width = width;
                 Height = height;
@@ -87,7 +88,7 @@ namespace WelsaRex
                 int height;
                 int width;
 
-                getDimensions(CreateGraphics(), out width, out height);
+                using (Graphics g = CreateGraphics()) getDimensions(g, out width, out height);
 
                 Width = width;
                 Height = height;
@@ -139,7 +140,7 @@ namespace WelsaRex
                 int height;
                 int width;
                 // Setting the override resizes at once. A value of -1 returns to measured sizing.
-                getDimensions(CreateGraphics(), out width, out height);
+                using (Graphics g = CreateGraphics()) getDimensions(g, out width, out height);
                 Width = width;
                 Height = height;
             }
@@ -154,7 +155,7 @@ namespace WelsaRex
 
                 int height;
                 int width;
-                getDimensions(CreateGraphics(), out width, out height);
+                using (Graphics g = CreateGraphics()) getDimensions(g, out width, out height);
                 Width = width;
                 Height = height;
             }
@@ -183,30 +184,36 @@ namespace WelsaRex
 
         public void EnableUnderlineOnHover()
         {
+            // Handlers of an earlier call are removed first, so they never pile up.
+            DisableUnderlineOnHover();
+
             // The font captured now is the one MouseLeave restores, even if Font is changed later.
             Font originalFont = Font;
+            // Built once from that font, so hovering again and again makes no new fonts.
+            Font underlinedFont = new Font(originalFont, originalFont.Style | FontStyle.Underline);
 
             underlineOnHoverHandler = delegate
                 {
-                    // Built from the current Font. Assigning it through onMouseEvent runs the Font
-                    // setter, so the control resizes for the underlined text.
-                    onMouseEvent(new Font(Font, Font.Style | FontStyle.Underline));
+                    // Assigning it through onMouseEvent runs the Font setter, so the control
+                    // resizes for the underlined text.
+                    onMouseEvent(underlinedFont);
                 };
 
             MouseHover += underlineOnHoverHandler;
 
-            MouseLeave += delegate
+            underlineOnLeaveHandler = delegate
                 {
                     onMouseEvent(originalFont);
                 };
+            MouseLeave += underlineOnLeaveHandler;
         }
 
         public void DisableUnderlineOnHover()
         {
-            // Only the hover handler is removed. Each call to EnableUnderlineOnHover overwrites
-            // the stored handler.
             MouseHover -= underlineOnHoverHandler;
+            MouseLeave -= underlineOnLeaveHandler;
             underlineOnHoverHandler = null;
+            underlineOnLeaveHandler = null;
         }
 
 
@@ -294,6 +301,8 @@ namespace WelsaRex
             Rectangle rectangle = new Rectangle(x, y, width, height);
             SolidBrush solidBrush = new SolidBrush(foreColor);
             pe.Graphics.DrawString(Text, Font, solidBrush, rectangle, fmt);
+            solidBrush.Dispose();
+            fmt.Dispose();
         }
 
 
@@ -311,6 +320,8 @@ namespace WelsaRex
 
             SolidBrush brush = new SolidBrush(backColor);
             extendedGraphics.FillRoundRectangle(brush, 0, 0, width - 1, height - 1, 4);
+            pen.Dispose();
+            brush.Dispose();
         }
 
 
@@ -324,7 +335,7 @@ namespace WelsaRex
         {
             // Uses a Graphics from CreateGraphics, so it measures against the control's own
             // surface.
-            getDimensions(CreateGraphics(), out width, out height);
+            using (Graphics g = CreateGraphics()) getDimensions(g, out width, out height);
         }
 
 
@@ -455,6 +466,8 @@ namespace WelsaRex
                 width += finalWidth;
             }
 
+            bufferGraphics.Dispose();
+            bitmap.Dispose();
             return width;
         }
 
@@ -502,6 +515,7 @@ namespace WelsaRex
                 region = g.MeasureCharacterRanges(Text, Font, rect, format);
 
                 rect = region[0].GetBounds(g);
+                region[0].Dispose();
 
                 if (minimumSize.Width < rect.Width)
                 {
@@ -510,7 +524,8 @@ namespace WelsaRex
             }
 
             rect = minimumSize;
-            
+            format.Dispose();
+
             return rect;
         }
         #endregion Useful functions

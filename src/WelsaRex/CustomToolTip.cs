@@ -47,9 +47,14 @@ namespace WelsaRex
         /// <param name="e">The <see cref="System.Windows.Forms.PopupEventArgs"/> instance containing the event data.</param>
         private void OnPopup(object sender, PopupEventArgs e)
         {
-            // Every tip window is 500 by 500 whatever the text. OnDraw paints only the measured
-            // area inside it.
-            e.ToolTipSize = new Size(500, 500);
+            // The tip window takes the size of what OnDraw paints: the measured frame, with the
+            // text 4 px in from its left edge.
+            using (Graphics g = e.AssociatedControl.CreateGraphics())
+            {
+                Size sTextTip = GetDimensions(g, GetToolTip(e.AssociatedControl), TextFont);
+                Size sTextTitle = GetDimensions(g, this.ToolTipTitle, TitleFont);
+                e.ToolTipSize = new Size(Math.Max(sTextTip.Width, sTextTitle.Width) + 4, (int)((sTextTip.Height + sTextTitle.Height) * 1.4));
+            }
         }
 
         /// <summary>
@@ -84,20 +89,23 @@ namespace WelsaRex
             g.SmoothingMode = SmoothingMode.AntiAlias;
             // The fill comes before the outline so the outline is not covered.
             g.FillPath(brushFill, gp);
-            g.DrawPath(new Pen(Color.FromArgb(Opacity, 118, 118, 118)), gp);
+            using (Pen pen = new Pen(Color.FromArgb(Opacity, 118, 118, 118))) g.DrawPath(pen, gp);
+            Brush textBrush = TextBrush;
 
             if (string.IsNullOrEmpty(this.ToolTipTitle))
             {
-                g.DrawString(e.ToolTipText, TextFont, TextBrush, e.Bounds.X + 4, e.Bounds.Y + 4);
+                g.DrawString(e.ToolTipText, TextFont, textBrush, e.Bounds.X + 4, e.Bounds.Y + 4);
             }
             else
             {
-                g.DrawString(this.ToolTipTitle, TitleFont, TextBrush, e.Bounds.X + 4, e.Bounds.Y + 4);
+                g.DrawString(this.ToolTipTitle, TitleFont, textBrush, e.Bounds.X + 4, e.Bounds.Y + 4);
                 // The body starts one pixel below the title's measured height.
-                g.DrawString(e.ToolTipText, TextFont, TextBrush, e.Bounds.X + 4, e.Bounds.Y + 5 + sTextTitle.Height);
+                g.DrawString(e.ToolTipText, TextFont, textBrush, e.Bounds.X + 4, e.Bounds.Y + 5 + sTextTitle.Height);
             }
 
             brushFill.Dispose();
+            textBrush.Dispose();
+            gp.Dispose();
         }
 
         /// <summary>
@@ -256,6 +264,7 @@ namespace WelsaRex
                 region = g.MeasureCharacterRanges(text, font, rect, format);
 
                 rect = region[0].GetBounds(g);
+                region[0].Dispose();
 
                 if (minimumSize.Width < rect.Width)
                 {
@@ -264,6 +273,7 @@ namespace WelsaRex
             }
 
             rect = minimumSize;
+            format.Dispose();
 
             return rect;
         }
@@ -319,6 +329,8 @@ namespace WelsaRex
                 width += finalWidth;
             }
 
+            bufferGraphics.Dispose();
+            bitmap.Dispose();
             return width;
         }
 

@@ -60,7 +60,7 @@ namespace WelsaRex
 			// Sized from the size at construction; the Resize handler reallocates only while
 			// PreventFlickering is true.
 			GraphicManager.MaximumBuffer = new Size(this.Width + 1, this.Height + 1);   //SET THE BUFFER SIZE 1 PIXEL BIGGER THEN THE CONTROL.
-			ManagedBackBuffer = GraphicManager.Allocate(this.CreateGraphics(), this.ClientRectangle); //LOAD THE BUFFER INTO MEMORY
+			using (Graphics g = this.CreateGraphics()) ManagedBackBuffer = GraphicManager.Allocate(g, this.ClientRectangle); //LOAD THE BUFFER INTO MEMORY
 
 		}
 
@@ -119,9 +119,12 @@ namespace WelsaRex
 						// ForeColor text lands on top of it.
 						dims = new Rectangle(x + 1, y + 1, this.Width, this.Height);
 						ManagedBackBuffer.Graphics.DrawString(Text, this.Font, drawBrush, dims, sf);
+						drawBrush.Dispose();
 						drawBrush = new SolidBrush(this.ForeColor);
 						dims = new Rectangle(x, y, this.Width, this.Height);
 						ManagedBackBuffer.Graphics.DrawString(Text, this.Font, drawBrush, dims, sf);
+						drawBrush.Dispose();
+						sf.Dispose();
 					}
 				}
 				ManagedBackBuffer.Render(os_e.Graphics);
@@ -138,8 +141,8 @@ namespace WelsaRex
 			try
 			{
 				g.Clear(Color.Transparent);
-				Brush Backgroundbrush = new SolidBrush(Color.FromArgb(this.Opacity, this.BackColor));
-				g.FillRectangle(Backgroundbrush, 0, 0, this.Width, this.Height);
+				using (Brush Backgroundbrush = new SolidBrush(Color.FromArgb(this.Opacity, this.BackColor)))
+					g.FillRectangle(Backgroundbrush, 0, 0, this.Width, this.Height);
 			}
 			finally
 			{
@@ -149,6 +152,7 @@ namespace WelsaRex
 				}
 			}
 			os_e.Graphics.DrawImage(image, 0, 0, this.Width, this.Height);
+			image.Dispose();
 		}
 		/// <summary>
 		/// Left empty so the base class paints no background over what shows through.
@@ -186,7 +190,7 @@ namespace WelsaRex
 			{
 				GraphicManager.MaximumBuffer = new Size(this.Width + 1, this.Height + 1);   //SET THE BUFFER SIZE 1 PIXEL BIGGER THEN THE CONTROL.
 				if (ManagedBackBuffer != null) this.ManagedBackBuffer.Dispose();
-				ManagedBackBuffer = GraphicManager.Allocate(this.CreateGraphics(), this.ClientRectangle); //LOAD THE BUFFER INTO MEMORY
+				using (Graphics g = this.CreateGraphics()) ManagedBackBuffer = GraphicManager.Allocate(g, this.ClientRectangle); //LOAD THE BUFFER INTO MEMORY
 				this.Refresh();
 			}
 		}
@@ -234,10 +238,12 @@ namespace WelsaRex
 			{
 				stringRegions = g.MeasureCharacterRanges(this.Text, this.Font, layoutRectangle, drawFormat);
 				layoutRectangle = stringRegions[0].GetBounds(g);
+				stringRegions[0].Dispose();
 				//keep the widest bounds so that controls which center on the largest line of text do so correctly.
 				if(final_height.Width < layoutRectangle.Width) final_height = layoutRectangle;
 			}
 			layoutRectangle = final_height;
+			drawFormat.Dispose();
 			return layoutRectangle;
 		}
 		/// <summary> 
@@ -250,6 +256,10 @@ namespace WelsaRex
 				if (components != null)
 				{
 					components.Dispose();
+				}
+				if (ManagedBackBuffer != null)
+				{
+					ManagedBackBuffer.Dispose();
 				}
 			}
 			base.Dispose(disposing);

@@ -8,6 +8,7 @@ using System.Windows.Forms;
 using BriroDor.Components;
 using BriroDor.Panels;
 using NamedPipe;
+using WelsaRex;
 using Xunit;
 
 namespace BriroDor.Tests
@@ -202,6 +203,24 @@ namespace BriroDor.Tests
                 }
                 Thread.Sleep(1500);
                 Assert.InRange(Process.GetCurrentProcess().Threads.Count, 0, iThreads + 2);
+            }
+        }
+
+        [Fact]
+        public void TipWindowFitsItsText()
+        {
+            using (Form form = new Form())
+            using (CustomToolTip tip = new CustomToolTip())
+            {
+                Label label = new Label();
+                form.Controls.Add(label);
+                form.Show();
+                tip.ToolTipTitle = "Forgot your password?";
+                tip.SetToolTip(label, "A short tip");
+                PopupEventArgs pea = new PopupEventArgs(label, label, false, new Size(500, 500));
+                typeof(CustomToolTip).GetMethod("OnPopup", BindingFlags.NonPublic | BindingFlags.Instance, null, new Type[] { typeof(object), typeof(PopupEventArgs) }, null).Invoke(tip, new object[] { tip, pea });
+                Assert.InRange(pea.ToolTipSize.Width, 50, 300);
+                Assert.InRange(pea.ToolTipSize.Height, 10, 80);
             }
         }
 

@@ -119,6 +119,7 @@ namespace BriroDor
 
                 if ((oScUFAgent.Status == ServiceControllerStatus.Stopped) || (oScUFAgent.Status == ServiceControllerStatus.Paused))
                     bRunning = false;
+                oScUFAgent.Dispose();
             }
             catch (System.Exception)
             {

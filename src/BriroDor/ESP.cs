@@ -36,7 +36,10 @@ namespace BriroDor
         {
             try
             {
-                ServiceControllerStatus status = new ServiceController(component == Component.UrlFiltering ? "UFAgentMon" : "EseService").Status;
+                using (ServiceController sc = new ServiceController(component == Component.UrlFiltering ? "UFAgentMon" : "EseService"))
+                {
+                    ServiceControllerStatus status = sc.Status;
+                }
                 return true;
             }
             catch (Exception)

@@ -148,9 +148,9 @@ namespace BriroDor
         private void thread_UpdateInstall()
         {
             string s = "";
-            // Defaults to UpdateCheckFail, not an install code, so a host that is not running
-            // falls through to the generic failure message.
-            int iRet = (int)Enums.ESEReturnCodes.UpdateCheckFail;
+            // Defaults to UpdateInstallFail, so a host that is not running falls through to the
+            // install failure message.
+            int iRet = (int)Enums.ESEReturnCodes.UpdateInstallFail;
 
             try
             {
@@ -174,7 +174,7 @@ namespace BriroDor
                     s = Updater.sDialogMsg_UpdateAlreadyInProgress;
                     break;
                 default:
-                    s = Updater.sDialogMsg_Failed;
+                    s = Updater.sDialogMsg_InstallFailed;
                     break;
             }
 

@@ -90,6 +90,9 @@ namespace BriroDor
 		[DllImport("user32.dll", ExactSpelling = true, SetLastError = true)]
 		internal static extern bool ExitWindowsEx(int flg, int rea);
 
+		[DllImport("kernel32.dll", SetLastError = true)]
+		internal static extern bool CloseHandle(IntPtr h);
+
 		/// <summary>
 		/// Returns true only when more than one process matches, because the calling instance
 		/// itself is counted. Processes whose module path cannot be read, such as those of other
@@ -254,6 +257,7 @@ namespace BriroDor
             // Only the result of ExitWindowsEx is returned; failures of the earlier steps show up
             // only through it.
             tf = ExitWindowsEx( EWX_REBOOT, 0 );
+            CloseHandle( htok );
 
             return tf;
         }

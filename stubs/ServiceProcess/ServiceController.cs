@@ -18,7 +18,7 @@ namespace System.ServiceProcess
         Paused = 7
     }
 
-    public class ServiceController
+    public class ServiceController : System.ComponentModel.Component
     {
         private static readonly string[] KNOWN_SERVICES = { "EseService", "UFAgentMon" };
         private static readonly string PID_FOLDER = Path.Combine(Path.GetTempPath(), "standin-services");

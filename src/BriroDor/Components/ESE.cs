@@ -99,6 +99,7 @@ namespace BriroDor.Components
                 // states.
                 if ((oScEse.Status == ServiceControllerStatus.Stopped) || (oScEse.Status == ServiceControllerStatus.Paused))
                     bRunning = false;
+                oScEse.Dispose();
             }
             catch (Exception)
             {
@@ -165,6 +166,8 @@ namespace BriroDor.Components
                 // enable the exceptions to be raised
                 onEseServiceEvent(false);
             }
+            if (oScEse != null)
+                oScEse.Dispose();
             
             // Written outside the lock; the flag must be cleared on every path or later restarts
             // are silently ignored.
@@ -214,6 +217,7 @@ namespace BriroDor.Components
                     if ((oScEse.Status == ServiceControllerStatus.Stopped) || (oScEse.Status == ServiceControllerStatus.Paused))
                         return false;
                 }
+                oScEse.Dispose();
             }
             catch (Exception)
             {
@@ -276,8 +280,8 @@ namespace BriroDor.Components
         }
 
         /// <summary>
-        /// Sets the event only after a full reply, so a failure leaves the caller waiting the full
-        /// timeout.
+        /// Sets the event after a full reply, or at once when the pipe fails, so the caller never
+        /// waits longer than the reply takes.
         /// </summary>
         public static void thread_GetLanguage(AutoResetEvent timeoutEvent, ref string sResponse)
         {
@@ -296,6 +300,7 @@ namespace BriroDor.Components
             }
             catch (Exception)
             {
+                timeoutEvent.Set();
             }
         }
 
@@ -315,6 +320,7 @@ namespace BriroDor.Components
                 {
                     object langVal;
                     langVal = regKey.GetValue("language");
+                    regKey.Close();
                     if (langVal != null)
                     {
                         // Throws InvalidCastException into the catch when the value is not a

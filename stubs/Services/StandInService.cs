@@ -52,12 +52,14 @@ namespace StandInService
             NamedPipeServerStream server = newServer(sPipeName);
             File.WriteAllText(Path.Combine(sPidFolder, args[0] + ".pid"), System.Diagnostics.Process.GetCurrentProcess().Id.ToString());
 
+            // The next server is made before the connected one is handed on, so that the pipe never
+            // goes missing while a connection is served and closed.
             while (true)
             {
                 server.WaitForConnection();
                 NamedPipeServerStream connected = server;
-                new Thread(() => serve(connected, encoding, args[0] == "EseService")).Start();
                 server = newServer(sPipeName);
+                new Thread(() => serve(connected, encoding, args[0] == "EseService")).Start();
             }
         }
 

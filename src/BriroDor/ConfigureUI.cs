@@ -125,7 +125,8 @@ namespace BriroDor
                     }
                 }
             }
-            catch (Exception) { }
+            // A service that is not running is told to the user, not taken for a change applied.
+            catch (Exception e) { new Waitress().SaySomething(e.Message, LocalizedRM.Strings[66]); }
         }
         private void handleKeyPressOnDialog(Object sender, KeyPressEventArgs ea)
         {

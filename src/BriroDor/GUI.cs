@@ -563,7 +563,6 @@ namespace BriroDor
             // error page, keeps whatever title was set before. The panel taken away is disposed.
             while (panel_ActiveComponent.Controls.Count > 0)
                 panel_ActiveComponent.Controls[0].Dispose();
-            panel_ActiveComponent.Controls.Clear();
 
             if(sActivePanel.StartsWith("Main"))
             {

@@ -118,8 +118,8 @@ namespace BriroDor
         private void handleKeyPressOnDialog(Object sender, KeyPressEventArgs ea)
         {
             var form = (AboutBox)sender;
-            // Character 27 is Escape. It closes the dialog just as OK does.
-            if (((int)ea.KeyChar) == 27)
+            // Escape closes the dialog just as OK does.
+            if (ea.KeyChar == (char)Keys.Escape)
             {
                 form.Close();
                 form = null;

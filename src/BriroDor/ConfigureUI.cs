@@ -131,8 +131,8 @@ namespace BriroDor
         private void handleKeyPressOnDialog(Object sender, KeyPressEventArgs ea)
         {
             var form = (ConfigureUI)sender;
-            // Character 27 is Escape. It closes without applying changes.
-            if (((int)ea.KeyChar) == 27)
+            // Escape closes without applying changes.
+            if (ea.KeyChar == (char)Keys.Escape)
             {
                 form.Close();
                 form = null;

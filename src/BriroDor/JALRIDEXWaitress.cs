@@ -366,7 +366,7 @@ namespace BriroDor
 			Form hidemyform = (Form)sender;
 			// Escape closes any of the three windows. A yes/no prompt closed this way raises no
 			// answer.
-			if (ea.KeyChar == (char)(int)System.Windows.Forms.Keys.Escape)
+			if (ea.KeyChar == (char)Keys.Escape)
 			{
 				hidemyform.Hide();
 				hidemyform.Close();

@@ -300,7 +300,7 @@ namespace BriroDor
 			WelsaRex.AntiAliasedLabel MyAALabel = null;
 			Designer.CreatePanelText(out MyAALabel,
 				MyResources.FONTNAME_PANELTEXT,
-				(float)MyResources.FONTSIZEPIXELS_FUTURALIGHT_STANDARDTEXT,
+				MyResources.FONTSIZEPIXELS_FUTURALIGHT_STANDARDTEXT,
 				FontStyle.Bold, "aalText", text, 0, 0);
 			MyAALabel.ForeColor = MyResources.COLOR_TEXT;
 			MyAALabel.Left = 0;
@@ -342,7 +342,7 @@ namespace BriroDor
 			WelsaRex.AntiAliasedLabel MyAALabel;
 			Designer.CreatePanelText(out MyAALabel,
 				MyResources.FONTNAME_PANELTEXT,
-				(float)MyResources.FONTSIZEPIXELS_FUTURALIGHT_STANDARDTEXT,
+				MyResources.FONTSIZEPIXELS_FUTURALIGHT_STANDARDTEXT,
 				FontStyle.Bold, "aalText", text, 50, 5);
 			MyAALabel.ForeColor = MyResources.COLOR_TEXT;
 			MyAALabel.Left = 0;

@@ -126,11 +126,11 @@ namespace WelsaRex
                 // corner.
                 if (rect.Height < rect.Width)
                 {
-                    maxRadius = (int)Math.Floor((double)(rect.Height / 2));
+                    maxRadius = rect.Height / 2;
                 }
                 else
                 {
-                    maxRadius = (int)Math.Floor((double)(rect.Width / 2));
+                    maxRadius = rect.Width / 2;
                 }
 
                 PointF sP = new PointF();

@@ -148,7 +148,7 @@ namespace WelsaRex
 			{
 				if (g != null)
 				{
-					((IDisposable)g).Dispose();
+					g.Dispose();
 				}
 			}
 			os_e.Graphics.DrawImage(image, 0, 0, this.Width, this.Height);
@@ -230,7 +230,7 @@ namespace WelsaRex
 			//we create a rectangle here which is the allowable space of the bounding box.
 			RectangleF layoutRectangle;
 			float initial_width = 1000, initial_height = 1000;
-			layoutRectangle = new RectangleF((float)0,(float) 0, (float)initial_width, (float)initial_height);
+			layoutRectangle = new RectangleF(0, 0, initial_width, initial_height);
 			drawFormat.SetMeasurableCharacterRanges(characterRanges);
 			String[] lines = this.Text.Split(new String[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
 			RectangleF final_height = new RectangleF(0, 0, 0, 0);

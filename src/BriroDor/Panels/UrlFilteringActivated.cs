@@ -458,7 +458,7 @@ namespace BriroDor.Panels
             {
                 Designer.CreatePanelText(out aalUsernameLabel,
                     MyResources.FONTNAME_PANELTITLE,
-                    (float)MyResources.FONTSIZEPIXELS_FUTURAEBC_FORMLABELS,
+                    MyResources.FONTSIZEPIXELS_FUTURAEBC_FORMLABELS,
                     FontStyle.Regular, "aalUsernameLabel", LocalizedRM.Strings[39],
                     iX, iY);
                 aalUsernameLabel.ForceAntiAliasing = true;
@@ -495,7 +495,7 @@ namespace BriroDor.Panels
 
                 Designer.CreatePanelText(out aalPasswordLabel,
                     MyResources.FONTNAME_PANELTITLE,
-                    (float)MyResources.FONTSIZEPIXELS_FUTURAEBC_FORMLABELS,
+                    MyResources.FONTSIZEPIXELS_FUTURAEBC_FORMLABELS,
                     FontStyle.Regular, "aalPasswordLabel", LocalizedRM.Strings[38],
                     iX, iY);
                 aalPasswordLabel.ForceAntiAliasing = true;

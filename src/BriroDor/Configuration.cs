@@ -21,7 +21,6 @@ namespace BriroDor
         public static Icon ICON_TRAYICON_HEALTHY = ICON_TRAYICON_JALRIDEX;
 
         public static int MARGIN_PANEL_LEFT = 20;
-        public static int MARGIN_PANEL_TOP = 10;
         public static int MARGIN_DIALOGBOX_BOTTOM = 10;
 
         public static string CONTROL_ACTIVEPANEL_NAME = "panel_ActiveComponent";

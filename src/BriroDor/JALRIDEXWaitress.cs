@@ -238,7 +238,7 @@ namespace BriroDor
 					using (Form progress = notifyPleaseWaitForm) progress.ShowDialog();
 				}
 			}
-			catch (Exception ex)
+			catch (Exception)
 			{
 			}
 		}
@@ -266,7 +266,7 @@ namespace BriroDor
 					}
 				}
 			}
-			catch (Exception ex)
+			catch (Exception)
 			{
 			}
 		}

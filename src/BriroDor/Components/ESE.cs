@@ -158,10 +158,8 @@ namespace BriroDor.Components
                 // in progress" event.
                 oScEse.Start();
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                string sEx = ex.Message;
-                                
                 // Upon an exception in service restart
                 // enable the exceptions to be raised
                 onEseServiceEvent(false);

@@ -49,9 +49,6 @@ namespace BriroDor.Panels
 
         protected override void CreatePanel()
         {
-            int iLeft = Configuration.MARGIN_PANEL_LEFT;
-            int iTop = Configuration.MARGIN_PANEL_TOP;
-
             Designer.CreatePanelText(
                 out aalPanelTitle,
                 MyResources.FONTNAME_PANELTITLE,
@@ -252,9 +249,6 @@ namespace BriroDor.Panels
 
         protected override void OnPaint(PaintEventArgs e)
         {
-            int iMargin = MyResources.IMG_ROUNDEDBOX_LEFT.Width;
-            int iHeaderSize = MyResources.IMG_ROUNDEDBOX_TOP.Height;
-
             base.OnPaint(e);
 
             // Painting can cover the text boxes, so they are raised again after each paint, unless
@@ -327,8 +321,6 @@ namespace BriroDor.Panels
             // The link is built once. Later calls only bring it to the front again.
             if (aalForgotPassword == null)
             {
-                aalForgotPassword = new AntiAliasedLabel();
-
                 Designer.CreatePanelText(out aalForgotPassword, MyResources.FONTNAME_PANELTEXT, MyResources.FONTSIZEPIXELS_FUTURALIGHT_STANDARDTEXT, FontStyle.Bold, "aalForgotPassword",
                     LocalizedRM.Strings[43], 0, 0);
 
@@ -553,9 +545,6 @@ LocalizedRM.Strings[45], iLeft, iTop);
                 tcProgress.Location = new Point(
                     tcCenterBox.Location.X + 15,
                     tcCenterBox.Location.Y + tcCenterBox.Height + MyResources.MARGIN_SPACING_01 / 4);
-
-                int iThird = tcProgress.Width;
-                int iRight = aalProgress.Width;
 
                 Hide_ProgressCircle();
 

@@ -411,8 +411,6 @@ namespace BriroDor.Panels
         {
             if (aalForgotPassword == null)
             {
-                // This instance is replaced immediately by the out parameter of CreatePanelText.
-                aalForgotPassword = new WelsaRex.AntiAliasedLabel();
                 Designer.CreatePanelText(out aalForgotPassword,
                     MyResources.FONTNAME_PANELTEXT,
                     MyResources.FONTSIZEPIXELS_FUTURALIGHT_STANDARDTEXT,
@@ -1074,13 +1072,9 @@ namespace BriroDor.Panels
                     Unlock_Logon();
                     if (lReturnCode != 0)
                     {
-                        String sProgress = "";
-                        Image imgResult = null;
                         // A non-zero code shows a translated message built from the agent's result
                         // and reason strings, together with the error icon.
-                        sProgress = translateHttpCodeToAuthenticationErrorMessage(sResult, sFailedReason);
-                        imgResult = MyResources.IMG_SMALL_ERROR;
-                        Show_Progress(imgResult, sProgress);
+                        Show_Progress(MyResources.IMG_SMALL_ERROR, translateHttpCodeToAuthenticationErrorMessage(sResult, sFailedReason));
                     }
                     else
                     {

@@ -36,8 +36,8 @@ namespace BriroDor
             Success = 0,
             UpdateCheckFail = 50,
             UpdateInstallFail = 51,
-            UpToDate = 100,
-            UpdateAlreadyStarted = 101,
+            UpToDate = (int)Components.ESE.ESE_G_UPTODATE,
+            UpdateAlreadyStarted = (int)Components.ESE.ESE_G_UPDATEALREADYSTARTED,
             Unlicensed = (int)Components.ESE.ESE_G_LICENSEINVALID
         }
     }

@@ -31,8 +31,8 @@ namespace BriroDor.Components
         public const long ESE_VERIFY_INPROGRESS = 2;
         public const long ESE_VERIFY_DISABLED = 3;
 
-        public const long ESE_G_100 = 100;
-        public const long ESE_G_101 = 101;
+        public const long ESE_G_UPTODATE = 100;
+        public const long ESE_G_UPDATEALREADYSTARTED = 101;
         public const long ESE_G_102 = 102;
         public const long ESE_G_103 = 103;
 
@@ -381,13 +381,13 @@ namespace BriroDor.Components
         }
 
         /// <summary>
-        /// Returns 50 on any failure; saArgs is replaced only when the reply carries more than one
-        /// field, e.g. "0{|}a{|}b" gives 0 and {"a","b"}.
+        /// Returns UpdateCheckFail on any failure; saArgs is replaced only when the reply carries
+        /// more than one field, e.g. "0{|}a{|}b" gives 0 and {"a","b"}.
         /// </summary>
         public static int UpdateCheck(ref string[] saArgs)
         {
             List<string> listParams;
-            int iRetVal = 50;
+            int iRetVal = (int)Enums.ESEReturnCodes.UpdateCheckFail;
             AssertIsRunning();
             try
             {
@@ -408,7 +408,7 @@ namespace BriroDor.Components
             }
             catch (Exception)
             {
-                iRetVal = 50;
+                iRetVal = (int)Enums.ESEReturnCodes.UpdateCheckFail;
             }
             return iRetVal;
         }

@@ -1120,7 +1120,7 @@ namespace BriroDor.Panels
         {
             // This initial value is only kept if no assignment happens. A host failure returns
             // before handleLogOff, which leaves the log-out button disabled.
-            long lReturnCode = 50;
+            long lReturnCode = AgentMonitor.UF_G_FAIL;
             try
             {
                 lReturnCode = AgentMonitor.Instance.UnauthorizeUser();

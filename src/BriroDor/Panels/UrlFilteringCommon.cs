@@ -153,13 +153,13 @@ namespace BriroDor.Panels
                 // Setting AutomaticDelay also resets InitialDelay, ReshowDelay and AutoPopDelay,
                 // so it must come first; the InitialDelay and AutoPopDelay lines after it override
                 // those derived values.
-                ttForgotPassword.AutomaticDelay = 32767;
+                ttForgotPassword.AutomaticDelay = Int16.MaxValue;
                 ttForgotPassword.InitialDelay = 1;
                 ttForgotPassword.ShowAlways = true;
                 ttForgotPassword.TextFont = new Font(MyResources.FONTNAME_PANELTEXT, 8.0f, FontStyle.Regular);
-                // 32767 keeps the tip visible for about 33 seconds instead of the shorter value
-                // AutomaticDelay derived.
-                ttForgotPassword.AutoPopDelay = 32767;
+                // Int16.MaxValue (32767 ms) keeps the tip visible for about 33 seconds instead of the
+                // shorter value AutomaticDelay derived.
+                ttForgotPassword.AutoPopDelay = Int16.MaxValue;
                 ttForgotPassword.ToolTipTitle = LocalizedRM.Strings[43];
                 ttForgotPassword.SetToolTip(aalForgotPassword, LocalizedRM.Strings[44]);
             }

@@ -78,11 +78,11 @@ namespace BriroDor
             // The buttons:
             Designer.CreateButton(out aalOk, LocalizedRM.Strings[74], 66, 31);
             // Handlers run in subscription order, so applyChanges always runs before Close.
-            aalOk.Click += (Object, ea) => { applyChanges();};
-            aalOk.Click += (Object, ea) => { this.Close(); };
+            aalOk.Click += (sender, ea) => { applyChanges();};
+            aalOk.Click += (sender, ea) => { this.Close(); };
 
             Designer.CreateButton(out aalCancel, LocalizedRM.Strings[73], 66, 31);
-            aalCancel.Click += (Object, ea) => { this.Close(); };
+            aalCancel.Click += (sender, ea) => { this.Close(); };
 
             // ... and their location:
             int x_distance_between_the_2_buttons = 45;

@@ -9,7 +9,7 @@ namespace BriroDor
     /// </summary>
     public class FadeMask : Form
     {
-        public delegate void FadeEventType(object sender, FadeEventArgs uea);
+        public delegate void FadeEventType(object sender, FadeEventArgs fea);
         public event FadeEventType OnFade;
 
         /// <summary>

@@ -509,7 +509,7 @@ namespace WelsaRex
             // If Text holds only line breaks, no line remains and an empty rectangle is returned.
             String[] lines = Text.Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
 
-            RectangleF minimumSize = new RectangleF(0,0,0,0);
+            RectangleF widestBounds = new RectangleF(0,0,0,0);
             foreach (string line in lines)
             {
                 region = g.MeasureCharacterRanges(Text, Font, rect, format);
@@ -517,13 +517,13 @@ namespace WelsaRex
                 rect = region[0].GetBounds(g);
                 region[0].Dispose();
 
-                if (minimumSize.Width < rect.Width)
+                if (widestBounds.Width < rect.Width)
                 {
-                    minimumSize = rect;
+                    widestBounds = rect;
                 }
             }
 
-            rect = minimumSize;
+            rect = widestBounds;
             format.Dispose();
 
             return rect;

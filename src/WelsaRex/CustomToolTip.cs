@@ -258,7 +258,7 @@ namespace WelsaRex
 
             string[] lines = text.Split(new string[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
 
-            RectangleF minimumSize = new RectangleF(0, 0, 0, 0);
+            RectangleF widestBounds = new RectangleF(0, 0, 0, 0);
             foreach (string line in lines)
             {
                 region = g.MeasureCharacterRanges(text, font, rect, format);
@@ -266,13 +266,13 @@ namespace WelsaRex
                 rect = region[0].GetBounds(g);
                 region[0].Dispose();
 
-                if (minimumSize.Width < rect.Width)
+                if (widestBounds.Width < rect.Width)
                 {
-                    minimumSize = rect;
+                    widestBounds = rect;
                 }
             }
 
-            rect = minimumSize;
+            rect = widestBounds;
             format.Dispose();
 
             return rect;

@@ -87,7 +87,7 @@ namespace WelsaRex
 		{
 			this.RecreateHandle();
 		}
-		protected override void OnPaint(PaintEventArgs os_e)
+		protected override void OnPaint(PaintEventArgs e)
 		{
 			// Do not call the base class OnPaint(e) if you don't want to show the control.
 
@@ -127,11 +127,11 @@ namespace WelsaRex
 						sf.Dispose();
 					}
 				}
-				ManagedBackBuffer.Render(os_e.Graphics);
+				ManagedBackBuffer.Render(e.Graphics);
 			}
 			else if (_image != null)
 			{
-				os_e.Graphics.DrawImage(_image, (float)((this.Width / 2) - (_image.Width / 2)), (float)((this.Height / 2) - (_image.Height / 2)), _image.PhysicalDimension.Width, _image.PhysicalDimension.Height);
+				e.Graphics.DrawImage(_image, (float)((this.Width / 2) - (_image.Width / 2)), (float)((this.Height / 2) - (_image.Height / 2)), _image.PhysicalDimension.Width, _image.PhysicalDimension.Height);
 			}
 
 			// The tint is drawn last, over the image and text. Opacity must be 0 to 255 or
@@ -151,7 +151,7 @@ namespace WelsaRex
 					g.Dispose();
 				}
 			}
-			os_e.Graphics.DrawImage(image, 0, 0, this.Width, this.Height);
+			e.Graphics.DrawImage(image, 0, 0, this.Width, this.Height);
 			image.Dispose();
 		}
 		/// <summary>
@@ -233,16 +233,16 @@ namespace WelsaRex
 			layoutRectangle = new RectangleF(0, 0, initial_width, initial_height);
 			drawFormat.SetMeasurableCharacterRanges(characterRanges);
 			String[] lines = this.Text.Split(new String[] { "\r\n" }, StringSplitOptions.RemoveEmptyEntries);
-			RectangleF final_height = new RectangleF(0, 0, 0, 0);
+			RectangleF widest_bounds = new RectangleF(0, 0, 0, 0);
 			foreach(String line in lines)
 			{
 				stringRegions = g.MeasureCharacterRanges(this.Text, this.Font, layoutRectangle, drawFormat);
 				layoutRectangle = stringRegions[0].GetBounds(g);
 				stringRegions[0].Dispose();
 				//keep the widest bounds so that controls which center on the largest line of text do so correctly.
-				if(final_height.Width < layoutRectangle.Width) final_height = layoutRectangle;
+				if(widest_bounds.Width < layoutRectangle.Width) widest_bounds = layoutRectangle;
 			}
-			layoutRectangle = final_height;
+			layoutRectangle = widest_bounds;
 			drawFormat.Dispose();
 			return layoutRectangle;
 		}

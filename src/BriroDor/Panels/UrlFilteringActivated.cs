@@ -78,7 +78,7 @@ namespace BriroDor.Panels
         private WelsaRex.TransparentControl tcUsernameFade;
         private WelsaRex.TransparentControl tcPasswordFade;
 
-        #region IUrlFilterPanelForm implementation
+        #region Panel
 
         /// <summary>
         /// Builds the panel once, choosing the signed-in or signed-out layout from the agent's
@@ -340,7 +340,7 @@ namespace BriroDor.Panels
                     MyResources.FONTNAME_PANELTEXT,
                     11f,
                     FontStyle.Bold,
-                    "aalSeconaryDns",
+                    "aalSecondaryDns",
                     sSecondaryDns, 0, 0);
                 aalSecondaryDns.Location =
                     new Point(aalSecondaryDnsField.Location.X + 110,
